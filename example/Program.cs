@@ -54,7 +54,10 @@ public static class Program
                     field.onSubmit.Invoke(field.text);
                     field.onEndEdit.Invoke(field.text);
                     break;
-                case "select": Find<TMP_Dropdown>(w[1]).value = int.Parse(w[2]); break;
+                case "select":
+                    var dropdown = Find<TMP_Dropdown>(w[1]);
+                    if (dropdown != null) dropdown.value = int.Parse(w[2]);
+                    break;
                 case "press":
                     Engine.Key(Enum.Parse<KeyCode>(w[1]), true);
                     Engine.Frame();
@@ -68,7 +71,7 @@ public static class Program
                 default: Console.WriteLine("Unknown command: " + w[0]); return;
             }
         }
-        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException || e is NullReferenceException)
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is IndexOutOfRangeException)
         {
             Console.WriteLine("Bad command: " + line);
         }

@@ -16,11 +16,9 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name = null, InputActionType type = default, string binding = null)
         {
-            this.name = name;
             if (binding != null) bindings.Add(("", Key(binding)));
         }
 
-        public string name { get; }
         public bool triggered { get; private set; }
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;

@@ -36,7 +36,6 @@ namespace Unity.Netcode
 
         public bool IsServer { get; private set; }
         public bool IsHost { get; private set; }
-        public bool IsClient { get; private set; }
         public bool IsListening { get; private set; }
         public ulong LocalClientId { get; private set; }
 
@@ -49,7 +48,7 @@ namespace Unity.Netcode
         // Server and client in one: spawns the NetworkObjects already in the loaded scenes.
         public bool StartHost()
         {
-            IsServer = IsHost = IsClient = IsListening = true;
+            IsServer = IsHost = IsListening = true;
             foreach (var o in Engine.All().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<NetworkObject>()).Where(o => o != null && !o.IsSpawned).ToList())
                 o.Spawn();
             OnServerStarted?.Invoke();
@@ -60,7 +59,7 @@ namespace Unity.Netcode
         // The connection to another program's host over Steam is outside the stand-in.
         public bool StartClient()
         {
-            IsClient = IsListening = true;
+            IsListening = true;
             return true;
         }
 
@@ -71,7 +70,7 @@ namespace Unity.Netcode
                 o.Despawn();
                 if (o.IsPlayerObject) Destroy(o.gameObject);
             }
-            IsServer = IsHost = IsClient = IsListening = false;
+            IsServer = IsHost = IsListening = false;
         }
     }
 

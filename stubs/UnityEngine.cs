@@ -175,7 +175,7 @@ namespace UnityEngine
         internal static HashSet<KeyCode> downs = new HashSet<KeyCode>();
         static HashSet<KeyCode> fresh = new HashSet<KeyCode>();
 
-        public static IEnumerable<GameObject> Tree(GameObject g)
+        internal static IEnumerable<GameObject> Tree(GameObject g)
             => new[] { g }.Concat(g.transform.children.ToList().SelectMany(c => Tree(c.gameObject)));
 
         public static IEnumerable<GameObject> All() => roots.ToList().SelectMany(Tree);
