@@ -32,7 +32,7 @@ namespace Facepunch.Steamworks
         static string Dir => Environment.GetEnvironmentVariable("STEAM_LOBBY_DIR") ?? Path.Combine(Path.GetTempPath(), "steam-lobbies");
         static string PathOf(ulong id) => Path.Combine(Dir, id + ".json");
 
-        public static LobbyRecord Load(ulong id) => File.Exists(PathOf(id)) ? Read(PathOf(id)) : null;
+        public static LobbyRecord Load(ulong id) => Read(PathOf(id));
 
         public static IEnumerable<LobbyRecord> All()
             => Directory.Exists(Dir) ? Directory.GetFiles(Dir, "*.json").Select(Read).Where(r => r != null) : Enumerable.Empty<LobbyRecord>();
