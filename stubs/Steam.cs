@@ -40,7 +40,7 @@ namespace Facepunch.Steamworks
         static LobbyRecord Read(string path)
         {
             try { return JsonSerializer.Deserialize<LobbyRecord>(File.ReadAllText(path)); }
-            catch (FileNotFoundException) { return null; }
+            catch (Exception e) when (e is FileNotFoundException || e is DirectoryNotFoundException) { return null; }
         }
 
         // Written to a temporary file and moved over the old one, so readers never see half a file.
