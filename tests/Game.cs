@@ -76,6 +76,8 @@ public sealed class Game : IDisposable
 
     public static readonly string[] Host = { "click playButton", "click hostLobbyButton", "type lobbyNameInput Den", "click mediumButton", "click submitButton" };
 
+    public static readonly string[] HostPrivately = { "click playButton", "click hostLobbyButton", "click privateButton", "click submitButton" };
+
     /// <summary>
     /// The position that the last show gave the player.
     /// </summary>

@@ -19,7 +19,7 @@ public class LobbyTests
 
         var other = Game.NewDir();
         using var secret = new Game(other);
-        secret.Type("click playButton", "click hostLobbyButton", "click privateButton", "click submitButton").Until("Spawning character");
+        secret.Type(Game.HostPrivately).Until("Spawning character");
         Assert.Contains("\"Public\":false", Assert.Single(Game.Lobbies(other)));
     }
 

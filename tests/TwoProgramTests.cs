@@ -12,7 +12,7 @@ public class TwoProgramTests
         using var ann = new Game(dir);
         ann.Type(Game.Host).Until("Spawning character");
         using var cat = new Game(dir, "Cat");
-        cat.Type("click playButton", "click hostLobbyButton", "click privateButton", "click submitButton").Until("Spawning character");
+        cat.Type(Game.HostPrivately).Until("Spawning character");
 
         var output = bob.Type("click joinLobbyButton", "show", "click joinLobbyButton", "show").Close();
         Assert.Equal(2, Game.Count(output, "LobbyCard(Clone)"));
