@@ -26,6 +26,8 @@ public class JoinLobbyManager : MonoBehaviour
     Vector2 containerSizeDelta;
 
     int difficulty;
+    //Counts the queries started, so only the latest one builds cards
+    int queryCount;
 
     private void Start()
     {
@@ -54,14 +56,19 @@ public class JoinLobbyManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Async void: the query finishes on later frames, so a Refresh before it ends can add a second
-    /// batch.
+    /// Async void: the query finishes on later frames, so a query that a later Refresh overtook is
+    /// dropped rather than adding a second batch.
     /// </summary>
     private async void CreateCardsFromList()
     {
         lobbyQuery.WithMaxResults(10);
+        int query = ++queryCount;
 
         Lobby[] lobbies = await lobbyQuery.RequestAsync();
+        if (query != queryCount)
+        {
+            return;
+        }
         if (lobbies != null)
         {
             foreach (Lobby lobby in lobbies)

@@ -62,6 +62,12 @@ public class LobbyChatManager : MonoBehaviour
 
     }
 
+    //Unhooks from the static chat event so a destroyed chat display gets no more messages
+    private void OnDestroy()
+    {
+        NetworkChatManager.OnChatMessageRecieved -= OnChatMessageRecievedFromServer;
+    }
+
     private void ResetChat()
     {
         textChatList.Clear();

@@ -171,7 +171,7 @@ public class PlayerController : NetworkBehaviour
         }
 
 
-        inputDirection = (transform.right * horizontalTargetVector.x) + (transform.forward * horizontalTargetVector.y);
+        inputDirection = (Vector3.right * horizontalTargetVector.x) + (Vector3.forward * horizontalTargetVector.y);
 
         // Horizontal and vertical moves are combined into one call so collision is resolved once
         // per frame.

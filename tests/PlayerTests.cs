@@ -12,8 +12,7 @@ public class PlayerTests
         Assert.Equal(new[] { 0f, 0f, 2.17f }, After(walk));
         Assert.Equal(3.79f, After(walk.Prepend("press LeftShift").ToArray())[2]);
         Assert.Equal(2.17f, After(walk.Prepend("press LeftShift").Prepend("press LeftShift").ToArray())[2]);
-        var turn = After("hold D", "wait 30");
-        Assert.True(turn[0] > 0.5f && turn[2] < -0.2f);
+        Assert.Equal(new[] { 4.17f, 0f, 0f }, After("hold D", "wait 120"));
     }
 
     [Fact]

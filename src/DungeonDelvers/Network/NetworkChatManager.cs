@@ -24,9 +24,9 @@ namespace DungeonDelvers.Network
             {
                 Instance = this;
                 networkObject = GetComponent<NetworkObject>();
-                // Spawns the object on the network if it is not already spawned, passing false so
-                // it is not destroyed with its scene.
-                if (!networkObject.IsSpawned)
+                // The server spawns the object on the network if it is not already spawned, passing
+                // false so it is not destroyed with its scene; clients get it from the server.
+                if (!networkObject.IsSpawned && NetworkManager.Singleton.IsServer)
                 {
                     networkObject.Spawn(false);
                 }
@@ -41,8 +41,12 @@ namespace DungeonDelvers.Network
 
         private void OnDisable()
         {
-            // Clearing the singleton on disable lets a later instance claim it in Awake.
-            Instance = null;
+            // Clearing the singleton on disable lets a later instance claim it in Awake; a duplicate
+            // that destroys itself leaves the original in place.
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         

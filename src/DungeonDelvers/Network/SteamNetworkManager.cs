@@ -13,7 +13,7 @@ namespace DungeonDelvers.Network
     /// Singleton bridge between the platform lobby service and Netcode: a lobby is created or
     /// joined first, then the Netcode host or client is started against the lobby owner's id.
     /// </summary>
-    public class SteamNetworkManager : MonoBehaviour
+    public class SteamNetworkManager : NetworkBehaviour
     {
         public static SteamNetworkManager Instance { get; private set; }
 
@@ -155,9 +155,9 @@ namespace DungeonDelvers.Network
             // Publishing the owner as game server is what raises OnLobbyGameCreated, which loads
             // the lobby scene.
             lobby.SetGameServer(lobby.Owner.Id);
-            // CurrentLobby may still be null here if this callback runs before CreateLobbyAsync
-            // returns to InitiateHost, in which case no data is written.
-            SetLobbyData();
+            // The given lobby, since CurrentLobby may still be null if this callback runs before
+            // CreateLobbyAsync returns to InitiateHost.
+            SetLobbyData(lobby);
         }
 
         #endregion Steamworks Callbacks
@@ -246,7 +246,10 @@ namespace DungeonDelvers.Network
             if (NetworkManager.Singleton.IsHost)
                 NetworkManager.Singleton.OnServerStarted -= OnServerStarted;
             else
+            {
                 NetworkManager.Singleton.OnClientConnectedCallback -= OnClientConnected;
+                NetworkManager.Singleton.OnClientDisconnectCallback -= OnClientDisconnected;
+            }
 
             CurrentLobby = null;
 
@@ -258,9 +261,6 @@ namespace DungeonDelvers.Network
             Debug.Log("Disconnected");
         }
 
-        /// <summary>
-        /// RPC attributes only take effect on NetworkBehaviour types.
-        /// </summary>
         [ServerRpc]
         public void CloseLobbyServerRpc()
         {
@@ -293,10 +293,10 @@ namespace DungeonDelvers.Network
         /// <summary>
         /// Lobby members read these keys back through GetLobbyData; the level is stored as text.
         /// </summary>
-        private void SetLobbyData() 
+        private void SetLobbyData(Lobby lobby) 
         {
-            CurrentLobby?.SetData("name", lobbyName);
-            CurrentLobby?.SetData("level", difficultyLevel.ToString());
+            lobby.SetData("name", lobbyName);
+            lobby.SetData("level", difficultyLevel.ToString());
         }
 
         /// <summary>
