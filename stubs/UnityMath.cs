@@ -46,13 +46,6 @@ namespace UnityEngine
 
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
-        public static Vector3 operator *(Quaternion q, Vector3 v)
-        {
-            var u = new Vector3(q.x, q.y, q.z);
-            var t = Vector3.Cross(u, v) * 2;
-            return v + t * q.w + Vector3.Cross(u, t);
-        }
-
         // The rotation whose forward is the given direction and whose up leans toward the given up.
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
         {
