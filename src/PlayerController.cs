@@ -31,7 +31,7 @@ public class PlayerController : NetworkBehaviour
     private Vector2 horizontalTargetVector = new Vector2();
     private float verticalVelocity;
     private Vector3 inputDirection;
-    private bool isSpringing;
+    private bool isSprinting;
     private float jumpTimeoutDelta;
     private float fallTimeoutDelta;
     private bool grounded = true;
@@ -79,17 +79,17 @@ public class PlayerController : NetworkBehaviour
     {
         // Acts as a toggle on each Sprint performed: off turns on only if the action registered
         // this frame, anything else falls through to the default speed.
-        if (!isSpringing)
+        if (!isSprinting)
         {
             if (inputManager.Player.Sprint.triggered)
             {
-                isSpringing = true;
+                isSprinting = true;
                 moveSpeed = sprintSpeed;
                 return;
             }
         }
 
-        isSpringing = false;
+        isSprinting = false;
         moveSpeed = defaultSpeed;
     }
 

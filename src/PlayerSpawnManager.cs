@@ -43,10 +43,10 @@ public class PlayerSpawnManager : NetworkBehaviour
     /// RequireOwnership false lets non-owner clients call this on the server-owned spawner.
     /// </summary>
     [ServerRpc(RequireOwnership = false)]
-    private void SpawnPlayerServerRpc(ulong clinetId, string name, ServerRpcParams serverRpcParams = default)
+    private void SpawnPlayerServerRpc(ulong clientId, string name, ServerRpcParams serverRpcParams = default)
     {
         //The spawned player always belongs to the client that sent the request
-        clinetId = serverRpcParams.Receive.SenderClientId;
+        clientId = serverRpcParams.Receive.SenderClientId;
         //Extra check to make sure only spawn when server has been activated
         var networkManager = NetworkManager;
         if (networkManager == null || !networkManager.IsListening)
@@ -56,11 +56,11 @@ public class PlayerSpawnManager : NetworkBehaviour
 
         if (IsServer || IsHost)
         {
-            Debug.Log("Spawning character with id: " + clinetId);
+            Debug.Log("Spawning character with id: " + clientId);
             GameObject player = Instantiate(playerPrefab);
             // The second argument destroys the object along with the scene, so a later Lobby load
             // spawns a fresh one.
-            player.GetComponent<NetworkObject>().SpawnAsPlayerObject(clinetId, true);
+            player.GetComponent<NetworkObject>().SpawnAsPlayerObject(clientId, true);
             player.name = name;
         }
     }
