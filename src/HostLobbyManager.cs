@@ -16,7 +16,7 @@ public class HostLobbyManager : MonoBehaviour
 
     [SerializeField] Button submitButton;
 
-    Vector3 origScale = new Vector3(1f, 1f, 1f);
+    Vector3 origScale = Vector3.one;
 
     public bool isPrivate { get; private set; }
     public int difficultyLevel { get; private set; }

@@ -79,7 +79,7 @@ public class JoinLobbyManager : MonoBehaviour
 
                 newDisplaySingle = Instantiate(lobbyDisplaySingle, container.transform);
                 displayScript = newDisplaySingle.GetComponent<LobbyDisplaySingleManager>();
-                displayScript.SetCard(lobby.GetData("name"), (ulong)lobby.Id, difficulty, lobby.MemberCount, lobby.MaxMembers, lobby);
+                displayScript.SetCard(lobby.GetData("name"), lobby.Id, difficulty, lobby.MemberCount, lobby.MaxMembers, lobby);
 
 
                 // Heights accumulate per card, e.g. ten 100-high cards add 1000.

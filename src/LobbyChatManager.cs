@@ -72,7 +72,7 @@ public class LobbyChatManager : MonoBehaviour
     {
         textChatList.Clear();
         // Clears references only; existing chat cards are not destroyed.
-        isChatting = false; ;
+        isChatting = false;
         lastMessageSent = string.Empty;
         spamCount = 0;
     }

@@ -16,6 +16,6 @@ public class LobbySceneManager : MonoBehaviour
     private void SpawnCharacter()
     {
         // Instantiate alone does not network-spawn the object.
-        GameObject temp = Instantiate(playerPrefab);
+        Instantiate(playerPrefab);
     }
 }
