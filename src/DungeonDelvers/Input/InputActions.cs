@@ -10,10 +10,6 @@ namespace DungeonDelvers.Input
     {
         public PlayerActions Player { get; } = new PlayerActions();
 
-        public void Enable() => Player.Enable();
-
-        public void Disable() => Player.Disable();
-
         public class PlayerActions
         {
             public InputAction Move { get; } = new InputAction("Move", InputActionType.Value);
